@@ -1,0 +1,18 @@
+// What Silverlight's XAML build generates from App.xaml.
+namespace TestBatchInput
+{
+    public partial class App : System.Windows.Application
+    {
+        private bool _contentLoaded;
+
+        public void InitializeComponent()
+        {
+            if (_contentLoaded)
+            {
+                return;
+            }
+            _contentLoaded = true;
+            System.Windows.Application.LoadComponent(this, new System.Uri("/TestBatchInput;component/App.xaml", System.UriKind.Relative));
+        }
+    }
+}
