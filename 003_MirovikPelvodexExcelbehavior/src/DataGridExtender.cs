@@ -52,7 +52,7 @@ namespace Mirovik.Pelvodex.Excelbehavior
 
             CopyPasteStrategy copyPasterStrategy = useXmlCopy ? (CopyPasteStrategy)new CopyPasteXmlStrategy<T>(dataGrid) : (CopyPasteStrategy)new CopyPasteFlatStrategy<T>(dataGrid);
             DataGridExtenderInfo info = new DataGridExtenderInfo() { AutoIncreaseField=autoIncreaseField, CopyPasteStrategy=copyPasterStrategy,
-            RowsChanged=rowsChanged,Addable=addable,Deleteable=deleteable,CopyPropertyList=copyPropertyList};
+            RowsChanged=rowsChanged,Addable=addable,Deleteable=deleteable,UseEnterNavigation=useEnterNavigation,CopyPropertyList=copyPropertyList};
             // Dictionary.Add throws if the same grid is registered twice, so UseExtender may be
             // called only once per grid until its Unloaded event removes the entry.
             ExtenderInfo.Add(dataGrid, info);
@@ -270,7 +270,8 @@ namespace Mirovik.Pelvodex.Excelbehavior
 
                     int repeat = 5;
                     // F8 adds five rows, each copying the currently selected row through
-                    // AddEntity.
+                    // AddEntity; the pending cell edit is cancelled first, as for Insert.
+                    dataGrid.CancelEdit(DataGridEditingUnit.Cell);
                     ObjectHelper.TryMultiTimes(repeat, () => dataGrid.AddEntity<T>());
 
                     break;
@@ -305,7 +306,7 @@ namespace Mirovik.Pelvodex.Excelbehavior
 
                 case Key.Enter:
 
-                    if (dataGrid.CurrentColumn != null)
+                    if (ExtenderInfo[dataGrid].UseEnterNavigation && dataGrid.CurrentColumn != null)
                     {
                         // Tab or Enter on the last editable cell of the last row appends a row, on
                         // the last editable cell of another row moves down a row and restarts at
@@ -475,10 +476,9 @@ namespace Mirovik.Pelvodex.Excelbehavior
             //自动更变指定字段的值
             if (!string.IsNullOrEmpty(autoIncreField) && dataSource != null)
             {
-                // The loop counter and the written value are bytes, so numbering is meant for
-                // small grids: with 256 or more rows the counter wraps to 0 and the loop never
-                // ends.
-                for (byte i = 0; i < dataSource.Count; i++)
+                // The value is written as a byte, as in part 002's copy, so it wraps to 0 after
+                // row 255.
+                for (int i = 0; i < dataSource.Count; i++)
                 {
                     // Renumbering runs on every row load and unload, so after any insert or delete
                     // the field always reads 1, 2, 3 … in collection order.

@@ -22,6 +22,7 @@ namespace Mirovik.Pelvodex.Excelbehavior
 
         public bool Addable { get; set; }
         public bool Deleteable { get; set; }
+        public bool UseEnterNavigation { get; set; }
         public IEnumerable<string> CopyPropertyList { get; set; }
 
         /// <summary>
