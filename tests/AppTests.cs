@@ -164,6 +164,31 @@ namespace Tests
         }
 
         [Fact]
+        public void CommittingAnEmptyNameKeepsTheCellInEditWithItsMessage()
+        {
+            PluginHost host = Start("click 1 Name", "Back", "Back", "Back", "Back", "Back");
+
+            string shown = host.Do("Enter");
+
+            Assert.Equal("", Edited(host));
+            Assert.Contains("Error: 必须输入姓名。", shown);
+        }
+
+        [Fact]
+        public void AnExceptionThatEscapesAHandlerIsReportedToTheBrowserAndTheAppGoesOn()
+        {
+            PluginHost host = Start("Ctrl+C");
+            Clipboard.SetText(Clipboard.GetText().Replace("<Name>Zhang San</Name>", ""));
+
+            string eval = host.Do("Ctrl+V").Split('\n').Single(line => line.StartsWith("Eval: "));
+
+            Assert.StartsWith("Eval: throw new Error(\"Unhandled Error in Silverlight Application Exception has been thrown", eval);
+            Assert.EndsWith("\");", eval.TrimEnd('\r'));
+            host.Do("Insert");
+            Assert.Equal(4, Rows(host).Length);
+        }
+
+        [Fact]
         public void UnloadRemovesTheExtenderAndExitIsRaised()
         {
             var app = new App();

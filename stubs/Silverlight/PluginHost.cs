@@ -27,6 +27,7 @@ namespace SilverlightStandIn
         /// </summary>
         public PluginHost(DataGrid grid) : this(null, grid)
         {
+            grid.Focus();
         }
 
         PluginHost(Application app, UIElement root)
