@@ -91,6 +91,7 @@ namespace Excelbehavior
 	{
 		public override void Execute()
 		{
+			OnCompleted();
 		}
 	}
 	public class TestAsyncActionRunner
@@ -106,6 +107,7 @@ namespace Excelbehavior
 			IEnumerator<IAsyncAction> enumerator = PrepareAsyncTasks();
 			AsyncActionRunner runner=new AsyncActionRunner(enumerator);
 			runner.Completed += (c, e) => Console.WriteLine("All Async task done!");
+			runner.Execute();
 		}
 
 	}

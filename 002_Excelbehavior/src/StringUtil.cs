@@ -161,9 +161,8 @@ namespace Excelbehavior
             string result = source;
             if (delta > 0)
             {
-                // Left pad is the larger half; delta 5 gives 3 spaces, then source, then the same
-                // 3 spaces, so the result can be one wider than width.
-                result = string.Format("{0}{1}{0}", new string(' ', delta - delta / 2), source);
+                // Left pad is the larger half; delta 5 gives 3 spaces, then source, then 2 spaces.
+                result = string.Format("{0}{1}{2}", new string(' ', delta - delta / 2), source, new string(' ', delta / 2));
             }
             return result;
         }
