@@ -111,7 +111,7 @@ namespace SilverlightStandIn
         DataGridColumn ColumnNamed(string column)
         {
             int index;
-            return int.TryParse(column, out index) ? Grid.Columns[index] : Grid.Columns.FirstOrDefault(c => c.Header == column);
+            return int.TryParse(column, out index) ? Grid.Columns.ElementAtOrDefault(index) : Grid.Columns.FirstOrDefault(c => c.Header == column);
         }
 
         /// <summary>
@@ -208,12 +208,11 @@ namespace SilverlightStandIn
         /// <summary>
         /// Unloads the page (Unloaded on each element) and raises Exit.
         /// </summary>
-        public string Close()
+        public void Close()
         {
             foreach (FrameworkElement element in Tree(root)) Application.Guard(element.RaiseUnloaded);
             if (app != null) Application.Guard(app.RaiseExit);
             RunQueue();
-            return Render();
         }
 
         static IEnumerable<UIElement> Tree(UIElement element)
