@@ -92,6 +92,19 @@ namespace Tests
         }
 
         [Fact]
+        public void AnEmptyGridAndAReloadedGridKeepTheirKeys()
+        {
+            ObservableCollection<Item> rows = Items();
+            PluginHost host = Host(rows);
+
+            host.Press(Key.A);
+            host.Reload();
+            host.Press(Key.Insert);
+
+            Assert.Null(rows.Single().Name);
+        }
+
+        [Fact]
         public void TypingBeginsAnEditWithTheKeyAndShiftGivesUpperCase()
         {
             ObservableCollection<Item> rows = Items("a");
@@ -133,6 +146,10 @@ namespace Tests
             Clipboard.SetText("x\t9\r\ny\t8");
             host.Press(Key.V, ModifierKeys.Control);
             Assert.Equal(new[] { "x 1", "y 8", "b 3" }, Shown(rows));
+
+            host.Click(0);
+            new CopyPasteFlatStrategy<Item>(host.Grid).SetData("p\t7\r\nq\t6\r\n");
+            Assert.Equal(new[] { "p 1", "q 6", "y 3", "b 4" }, Shown(rows));
         }
 
         [Fact]
@@ -150,6 +167,7 @@ namespace Tests
             target.CopyForm(new Item { Name = "a", No = 1 }, "No");
             Assert.Equal("a 2", target.Name + " " + target.No);
             Assert.Equal(1, new Item { No = 1 }.CopyByField().No);
+            Assert.Equal("a", new LibraryTests.Row { Name = "a" }.Copy().Name);
             Assert.Equal("a", new List<Item> { new Item { Name = "a" } }.ToXml().ToEntityList<Item>().Single().Name);
             Assert.Empty("not xml".ToEntityList<Item>());
             Assert.Equal("inner", new Exception("outer", new InvalidOperationException("inner")).GetMessage());

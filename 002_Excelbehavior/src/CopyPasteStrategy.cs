@@ -78,16 +78,14 @@ namespace Excelbehavior
                 rows.Add(string.Join("\t", cols.ToArray()));
             }
 
-            // Rows are joined with a bare carriage return, which is also the only separator
-            // SetData splits on.
+            // Rows are joined with a bare carriage return, which SetData splits on.
             return string.Join("\r", rows.ToArray());
         }
 
         public override void SetData(string textData)
         {
-            // Splitting only on carriage return leaves a trailing line feed on each row when the
-            // text uses CRLF.
-            List<string> rowDatas = textData.Split(new char[] { '\r' }, StringSplitOptions.RemoveEmptyEntries).ToList();
+            // Lines may end with \r, \n or \r\n; the blank entries between \r and \n are dropped.
+            List<string> rowDatas = textData.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).ToList();
             if (string.IsNullOrEmpty(textData) || rowDatas.Count == 0)
                 return;
 
@@ -134,8 +132,8 @@ namespace Excelbehavior
                 if (column.IsReadOnly)
                     continue;
 
-                TextBlock textBlock = column.GetCellTextBlock(entity);
                 dataGrid.ScrollIntoView(entity, column);
+                TextBlock textBlock = column.GetCellTextBlock(entity);
                 if (textBlock != null)
                     textBlock.Text = value;
             }

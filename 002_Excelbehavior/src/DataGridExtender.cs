@@ -62,7 +62,8 @@ namespace Excelbehavior
         public static string ShortCutKey = "快捷键  Insert:增加新行   Delete:删除当前行   F8:增加5行   Ctrl+左键单击:选择多行   Ctrl+C:复制   Ctrl+V:粘贴";
 
         /// <summary>
-        /// Keyed by grid instance; entries are removed when the grid unloads.
+        /// Keyed by grid instance; entries are removed when the grid unloads and put back when it
+        /// loads again.
         /// </summary>
         static Dictionary<DataGrid, DataGridExtenderInfo> ExtenderInfo = new Dictionary<DataGrid, DataGridExtenderInfo>();
 
@@ -91,6 +92,7 @@ namespace Excelbehavior
             ExtenderInfo.Add(dataGrid, info);
 
             dataGrid.Unloaded += UnloadedHandler;
+            dataGrid.Loaded += (sender, e) => ExtenderInfo[dataGrid] = info;
         }
 
         public static T AddEntity<T>(this DataGrid dataGrid) where T : class, new()
@@ -242,7 +244,7 @@ namespace Excelbehavior
                 // Typing on a selected cell starts editing: the typed character is stored in Tag
                 // and GotFocusHandler puts it into the editor TextBox. A non-null Tag means
                 // editing is already under way.
-                if (dataGrid.Tag == null && !IsNavigationKey(e) && !dataGrid.CurrentColumn.IsReadOnly)
+                if (dataGrid.Tag == null && !IsNavigationKey(e) && dataGrid.CurrentColumn != null && !dataGrid.CurrentColumn.IsReadOnly)
                 {
                     bool upper = (Keyboard.Modifiers & ModifierKeys.Shift) == ModifierKeys.Shift;
                     // The platform key code is cast straight to a character, so only keys whose

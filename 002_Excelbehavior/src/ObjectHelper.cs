@@ -84,11 +84,10 @@ namespace Excelbehavior
             foreach (var pi in piList)
             {
                 // A null escape list copies every property; names are matched case-sensitively.
-                if (escapePropertys == null || !escapePropertys.Contains(pi.Name))
+                // Read-only properties and indexers have no single value to copy and are skipped.
+                if ((escapePropertys == null || !escapePropertys.Contains(pi.Name)) && pi.CanRead && pi.CanWrite && pi.GetIndexParameters().Length == 0)
                 {
                     var val = pi.GetValue(sourceObject, null);
-                    // Read-only properties make SetValue throw, so those must be listed in the
-                    // escape list.
                     pi.SetValue(targetObject, val, null);
                 }
             }

@@ -253,11 +253,11 @@ namespace System.Windows.Controls
         }
 
         /// <summary>
-        /// A focused grid with no current cell makes its first cell current.
+        /// A focused grid with rows and no current cell makes its first cell current.
         /// </summary>
         internal void Focus()
         {
-            if (currentColumn != null || columns.Count == 0) return;
+            if (currentColumn != null || columns.Count == 0 || Items.Count == 0) return;
             currentColumn = columns[0];
             if (SelectedItem == null) SelectedIndex = 0;
         }

@@ -206,6 +206,17 @@ namespace SilverlightStandIn
         }
 
         /// <summary>
+        /// Takes the hosted elements out of the visual tree and shows them again, as switching
+        /// tabs does: Unloaded, then Loaded, on each element.
+        /// </summary>
+        public void Reload()
+        {
+            foreach (FrameworkElement element in Tree(root)) Application.Guard(element.RaiseUnloaded);
+            foreach (FrameworkElement element in Tree(root)) Application.Guard(element.RaiseLoaded);
+            RunQueue();
+        }
+
+        /// <summary>
         /// Unloads the page (Unloaded on each element) and raises Exit.
         /// </summary>
         public void Close()
