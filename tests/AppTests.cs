@@ -123,8 +123,8 @@ namespace Tests
         [Fact]
         public void TheFirstKeyBeginsTheEditWithItsCharacter()
         {
-            PluginHost host = Start("click 1 Name", "W", "type ang", "Enter");
-            Assert.Equal("Wang", Rows(host)[1].Split(' ')[0]);
+            PluginHost host = Start("click 1 Name", "type wang", "Enter");
+            Assert.Equal("wang", Rows(host)[1].Split(' ')[0]);
 
             host.Do("Escape");
             host.Do("click 2 Index");

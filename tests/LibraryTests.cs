@@ -139,6 +139,22 @@ namespace Tests
         }
 
         [Fact]
+        public void AnEmptyGridAndAReloadedGridKeepTheirKeys()
+        {
+            ObservableCollection<Row> rows = Rows();
+            var grid = new DataGrid();
+            grid.UseExtender<Row>(copyPropertyList: new[] { "Code" });
+            grid.ItemsSource = rows;
+            var host = new PluginHost(grid);
+
+            host.Press(Key.A);
+            host.Reload();
+            host.Press(Key.Insert);
+
+            Assert.Null(rows.Single().Name);
+        }
+
+        [Fact]
         public void RaisingAnErrorReplacesTheOldOneAndAnEmptyErrorOnlyClears()
         {
             var entity = new Checked();
@@ -217,7 +233,8 @@ namespace Tests
             target.CopyForm(source, "Code", "Note");
             Assert.Equal("a y", target.Name + " " + target.Note);
             Assert.Equal("a", source.Copy("Code", "Note").Name);
-            Assert.Throws<ArgumentException>(() => target.CopyForm(source));
+            target.CopyForm(source);
+            Assert.Equal("a x", target.Name + " " + target.Note);
             Assert.Equal("x", source.CopyByField().Note);
             target.SetProperty("Note", "z");
             Assert.Equal("z", target.GetProperty("Note"));

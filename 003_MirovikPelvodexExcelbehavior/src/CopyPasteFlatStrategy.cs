@@ -68,9 +68,10 @@ namespace Mirovik.Pelvodex.Excelbehavior
         public override void SetData(string textData)
         {
             //textData = SelectedRow1Value1 SelectedRow1Value2 SelectedRow1Value3 \r  SelectedRow2Value1 SelectedRow2Value2 SelectedRow2Value3 \r
-            var rowValues = textData.Split(new[] { '\r' }, StringSplitOptions.RemoveEmptyEntries).ToList();
+            var rowValues = textData.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).ToList();
 
-            // Blank lines were dropped by the split, so they neither update nor add rows.
+            // Lines may end with \r, \n or \r\n. Blank lines were dropped by the split, so they
+            // neither update nor add rows.
             if (string.IsNullOrEmpty(textData) || rowValues.Count == 0)
             {
                 return;
@@ -132,10 +133,10 @@ namespace Mirovik.Pelvodex.Excelbehavior
                     continue;
                 }
                 //TextBlock控件读写
+                // Scrolled into view first, since an unrealized cell has no TextBlock.
+                dataGrid.ScrollIntoView(entity, column);
                 var txtBlock = DataGridExtender.GetCellTextBlock(column, entity);
 
-                // Scrolled into view before the cell text is written.
-                dataGrid.ScrollIntoView(entity, column);
                 if (txtBlock != null)
                     txtBlock.Text = s;
             }

@@ -58,6 +58,7 @@ namespace Mirovik.Pelvodex.Excelbehavior
             ExtenderInfo.Add(dataGrid, info);
 
             dataGrid.Unloaded += UnloadedHandler;
+            dataGrid.Loaded += (sender, e) => ExtenderInfo[dataGrid] = info;
         }
 
         /// <summary>
@@ -372,7 +373,7 @@ namespace Mirovik.Pelvodex.Excelbehavior
             {
                 copyPasteStrategy.Paste(e);
             }
-            else if (dataGrid.Tag == null && !IsNavigationKey(e) && dataGrid.CurrentColumn.IsReadOnly == false)
+            else if (dataGrid.Tag == null && !IsNavigationKey(e) && dataGrid.CurrentColumn != null && dataGrid.CurrentColumn.IsReadOnly == false)
             {
                 string keyString;
 
@@ -386,7 +387,9 @@ namespace Mirovik.Pelvodex.Excelbehavior
 
                 else
                 {
+                    // Letters report their upper-case code; Shift decides the case, as in the cell.
                     keyString = (char)(e.PlatformKeyCode) + "";
+                    keyString = (Keyboard.Modifiers & ModifierKeys.Shift) == ModifierKeys.Shift ? keyString.ToUpper() : keyString.ToLower();
                 }
 
                 // The typed character is parked in Tag because BeginEdit swallows the keystroke;
@@ -494,8 +497,8 @@ namespace Mirovik.Pelvodex.Excelbehavior
 
         private static void UnloadedHandler(object sender,RoutedEventArgs e)
         {
-            // Removing the entry on Unload means any later handler or AddEntity/DeleteCurrentRow
-            // call on this grid throws KeyNotFoundException until UseExtender is called again.
+            // The entry is removed on Unload and put back by UseExtender's Loaded handler, so a
+            // grid taken out of the visual tree and shown again keeps its extender.
             ExtenderInfo.Remove(sender as DataGrid);
         }
 
@@ -564,9 +567,9 @@ namespace Mirovik.Pelvodex.Excelbehavior
             if (grid.SelectedItem != null)//NavigateBackWards which move the cell when press "Tab","Shift"+Tab,You must select an Entity of DataGrid ,and while it has some columns which property are read only 
             {
                 int nextColumnIndex = GetNextAvailableColumnIndex(grid);
-                // The returned DisplayIndex is used as a position in Columns, which assumes
-                // columns have not been reordered.
-                grid.CurrentColumn = grid.Columns[nextColumnIndex];
+                // The column is found by its DisplayIndex, which reordering moves away from its
+                // position in Columns.
+                grid.CurrentColumn = grid.Columns.First(column => column.DisplayIndex == nextColumnIndex);
 
                 grid.ScrollIntoView(grid.SelectedItem, grid.CurrentColumn);
 
@@ -590,15 +593,16 @@ namespace Mirovik.Pelvodex.Excelbehavior
         public static DataGridColumn GetNextAvailableColumn(this DataGrid grid)
         {
             // Wraps to column 0 past the end, then skips read-only and collapsed columns; if every
-            // column is read-only or collapsed this loop never exits.
+            // column is read-only or collapsed it stops after one round.
             int nextColumnIndex = grid.CurrentColumn.DisplayIndex + 1;
+            int tried = 0;
 
             //This get the next Column index to edit and determine too that you don't go out of the range of columns selection  
             if (!(nextColumnIndex < grid.Columns.Count))
                 nextColumnIndex = 0;
 
             //it localize the first avaible editable cell that it's not readonly in DataGrid
-            while (grid.Columns[nextColumnIndex].IsReadOnly || grid.Columns[nextColumnIndex].Visibility == Visibility.Collapsed)
+            while ((grid.Columns[nextColumnIndex].IsReadOnly || grid.Columns[nextColumnIndex].Visibility == Visibility.Collapsed) && tried++ < grid.Columns.Count)
             {
                 if (nextColumnIndex < (grid.Columns.Count - 1))
                     nextColumnIndex++;

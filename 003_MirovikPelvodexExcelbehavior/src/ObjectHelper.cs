@@ -68,14 +68,15 @@ namespace Mirovik.Pelvodex.Excelbehavior
 
         /// <summary>
         /// Copies every public property found on the target's runtime type; the source must have
-        /// the same properties. Names in escapePropertys are skipped.
+        /// the same properties. Names in escapePropertys, read-only properties and indexers are
+        /// skipped.
         /// </summary>
         public static void CopyForm<T>(this T targetObject, T sourceObject, params string[] escapePropertys)
         {
             var pis = targetObject.GetType().GetProperties();
             foreach (var pi in pis)
             {
-                if (escapePropertys != null && escapePropertys.Contains(pi.Name))
+                if ((escapePropertys != null && escapePropertys.Contains(pi.Name)) || !pi.CanRead || !pi.CanWrite || pi.GetIndexParameters().Length > 0)
                     continue;
                 var value = pi.GetValue(sourceObject, null);
                 pi.SetValue(targetObject, value, null);
