@@ -14,7 +14,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Part 003 as a library: a grid on its own, with keys pressed through the stand-in's plumbing.
+    /// Mirovik.Pelvodex.Excelbehavior as a library: a grid on its own, with keys pressed through the stand-in's plumbing.
     /// </summary>
     public class LibraryTests
     {

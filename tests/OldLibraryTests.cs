@@ -13,7 +13,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Part 002, the older copy, as a library: a grid on its own, with keys pressed through the stand-in's plumbing.
+    /// Excelbehavior, the older copy, as a library: a grid on its own, with keys pressed through the stand-in's plumbing.
     /// </summary>
     public class OldLibraryTests
     {

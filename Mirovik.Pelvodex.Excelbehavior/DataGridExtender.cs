@@ -479,7 +479,7 @@ namespace Mirovik.Pelvodex.Excelbehavior
             //自动更变指定字段的值
             if (!string.IsNullOrEmpty(autoIncreField) && dataSource != null)
             {
-                // The value is written as a byte, as in part 002's copy, so it wraps to 0 after
+                // The value is written as a byte, as in the Excelbehavior copy, so it wraps to 0 after
                 // row 255.
                 for (int i = 0; i < dataSource.Count; i++)
                 {
