@@ -21,26 +21,26 @@ namespace Excelbehavior
 		    add
 		    {
 			    EventHandler snapshot = _completed;
-			    EventHandler wasNow;
+			    EventHandler expected;
 			    do
 			    {
-				    wasNow = snapshot;
-				    EventHandler newHandler = (EventHandler) Delegate.Combine(wasNow, value);
-				    snapshot = System.Threading.Interlocked.CompareExchange(ref _completed, newHandler, wasNow);
+				    expected = snapshot;
+				    EventHandler newHandler = (EventHandler) Delegate.Combine(expected, value);
+				    snapshot = System.Threading.Interlocked.CompareExchange(ref _completed, newHandler, expected);
 			    }
-			    while (snapshot != wasNow);
+			    while (snapshot != expected);
 		    }
 		    remove
 		    {
 			    EventHandler snapshot = _completed;
-			    EventHandler wasNow;
+			    EventHandler expected;
 			    do
 			    {
-				    wasNow = snapshot;
-				    EventHandler newHandler = (EventHandler)Delegate.Remove(wasNow, value);
-				    snapshot = System.Threading.Interlocked.CompareExchange(ref _completed, newHandler, wasNow);	
+				    expected = snapshot;
+				    EventHandler newHandler = (EventHandler)Delegate.Remove(expected, value);
+				    snapshot = System.Threading.Interlocked.CompareExchange(ref _completed, newHandler, expected);	
 			    }
-			    while (snapshot != wasNow);
+			    while (snapshot != expected);
 		    }
 
 

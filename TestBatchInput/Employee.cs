@@ -10,7 +10,7 @@ namespace TestBatchInput
     /// </summary>
     public class Employee : INotifyPropertyChanged
     {
-        private string NameFiled;
+        private string NameField;
         private PropertyChangedEventHandler propertyChangedHandler;
 
         [DataMember]
@@ -18,15 +18,15 @@ namespace TestBatchInput
         {
             get
             {
-                return this.NameFiled;
+                return this.NameField;
             }
             set
             {
                 // Compares references, so assigning an equal but distinct string still raises a
                 // notice and reruns the empty-name check.
-                if (!object.ReferenceEquals(this.NameFiled, value))
+                if (!object.ReferenceEquals(this.NameField, value))
                 {
-                    this.NameFiled = value;
+                    this.NameField = value;
                     this.RaisePropertyChanged("Name");
                 }
             }
@@ -47,29 +47,29 @@ namespace TestBatchInput
         {
             add
             {
-                PropertyChangedEventHandler eventHandler = this.propertyChangedHandler;
-                PropertyChangedEventHandler eventHandler2;
+                PropertyChangedEventHandler snapshot = this.propertyChangedHandler;
+                PropertyChangedEventHandler expected;
                 // Lock-free update: retries until no other thread replaced the handler list
                 // between the read and the swap, so no subscription is lost.
                 do
                 {
-                    eventHandler2 = eventHandler;
-                    PropertyChangedEventHandler combined = (PropertyChangedEventHandler)Delegate.Combine(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.propertyChangedHandler, combined, eventHandler2);
+                    expected = snapshot;
+                    PropertyChangedEventHandler combined = (PropertyChangedEventHandler)Delegate.Combine(expected, value);
+                    snapshot = Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.propertyChangedHandler, combined, expected);
                 }
-                while (eventHandler != eventHandler2);
+                while (snapshot != expected);
             }
             remove
             {
-                PropertyChangedEventHandler eventHandler = this.propertyChangedHandler;
-                PropertyChangedEventHandler eventHandler2;
+                PropertyChangedEventHandler snapshot = this.propertyChangedHandler;
+                PropertyChangedEventHandler expected;
                 do
                 {
-                    eventHandler2 = eventHandler;
-                    PropertyChangedEventHandler subtracted = (PropertyChangedEventHandler)Delegate.Remove(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.propertyChangedHandler, subtracted, eventHandler2);
+                    expected = snapshot;
+                    PropertyChangedEventHandler subtracted = (PropertyChangedEventHandler)Delegate.Remove(expected, value);
+                    snapshot = Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.propertyChangedHandler, subtracted, expected);
                 }
-                while (eventHandler != eventHandler2);
+                while (snapshot != expected);
             }
         }
 
@@ -80,10 +80,10 @@ namespace TestBatchInput
 
         void Employee_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            string text = e.PropertyName;
-            if (text != null)
+            string propertyName = e.PropertyName;
+            if (propertyName != null)
             {
-                if (!(text == "Name"))
+                if (propertyName != "Name")
                 {
                     return;
                 }
