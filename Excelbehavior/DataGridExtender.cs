@@ -79,7 +79,7 @@ namespace Excelbehavior
             dataGrid.LoadingRow += ChangeRowCollectionHandler<T>;
             dataGrid.UnloadingRow += ChangeRowCollectionHandler<T>;
 
-            CopyPasteStrategy copyPasteStrategy = useXmlCopy ? copyPasteStrategy = new CopyPasteXmlStrategy<T>(dataGrid): copyPasteStrategy = new CopyPasteFlatStrategy<T>(dataGrid);
+            CopyPasteStrategy copyPasteStrategy = useXmlCopy ? new CopyPasteXmlStrategy<T>(dataGrid) : new CopyPasteFlatStrategy<T>(dataGrid);
 
             DataGridExtenderInfo info = new DataGridExtenderInfo
             {

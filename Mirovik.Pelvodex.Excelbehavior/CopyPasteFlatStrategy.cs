@@ -81,10 +81,8 @@ namespace Mirovik.Pelvodex.Excelbehavior
             var selectedItems = dataGrid.SelectedItems.Cast<T>().ToList();
 
             int i = 0;
-            T item;
-            foreach (T selectItem in selectedItems)
+            foreach (T item in selectedItems)
             {
-                item = selectItem;
                 if (i >= rowValues.Count)
                 {
                     break;

@@ -50,8 +50,8 @@ namespace Mirovik.Pelvodex.Excelbehavior
                 dataGrid.FrozenColumnCount += 1;
             }
 
-            CopyPasteStrategy copyPasterStrategy = useXmlCopy ? (CopyPasteStrategy)new CopyPasteXmlStrategy<T>(dataGrid) : (CopyPasteStrategy)new CopyPasteFlatStrategy<T>(dataGrid);
-            DataGridExtenderInfo info = new DataGridExtenderInfo() { AutoIncreaseField=autoIncreaseField, CopyPasteStrategy=copyPasterStrategy,
+            CopyPasteStrategy copyPasteStrategy = useXmlCopy ? new CopyPasteXmlStrategy<T>(dataGrid) : new CopyPasteFlatStrategy<T>(dataGrid);
+            DataGridExtenderInfo info = new DataGridExtenderInfo() { AutoIncreaseField=autoIncreaseField, CopyPasteStrategy=copyPasteStrategy,
             RowsChanged=rowsChanged,Addable=addable,Deleteable=deleteable,UseEnterNavigation=useEnterNavigation,CopyPropertyList=copyPropertyList};
             // Dictionary.Add throws if the same grid is registered twice, so UseExtender may be
             // called only once per grid until its Unloaded event removes the entry.
@@ -73,16 +73,16 @@ namespace Mirovik.Pelvodex.Excelbehavior
             // once even if a second tick fires before Stop takes effect.
             DispatcherTimer timer = new DispatcherTimer();
             timer.Interval = TimeSpan.FromTicks(100);
-            object sucess = false;
+            bool success = false;
 
             timer.Tick += (o, e) =>
             {
-                if (!(bool)sucess)
+                if (!success)
                 {
                     dataGrid.SelectedItem = entity;
                     dataGrid.CurrentColumn = dataGrid.Columns[0];
                     dataGrid.NextCellToEdit();
-                    sucess = true;
+                    success = true;
                     timer.Stop();
                 }
             };

@@ -88,8 +88,7 @@ namespace Mirovik.Pelvodex.Excelbehavior
         /// </summary>
         public static T Copy<T>(this T sourceObject, params string[] escapePropertys) where T : new()
         {
-            T t;
-            t = new T();
+            T t = new T();
 
             t.CopyForm<T>(sourceObject,escapePropertys);
             return t;
@@ -113,8 +112,7 @@ namespace Mirovik.Pelvodex.Excelbehavior
 
         public static T CopyByField<T>(this T sourceObject, params string[] escapeFields) where T : new()
         {
-            T t;
-            t = new T();
+            T t = new T();
 
             t.CopyByFieldForm<T>(sourceObject, escapeFields);
             return t;
