@@ -38,53 +38,53 @@ namespace Excelbehavior
         public static List<string> Split(this string source, int subLength)
         {
             List<string> result = new List<string>();
-            int i = 0, k = 0;
+            int start = 0, width = 0;
             for (int j = 0; j < source.Length; j++)
             {
                 // Width 1 for code points up to 255 and 2 otherwise; "ab中" is 4.
-                k += source[j] <= 255 ? 1 : 2;
-                if (k >= subLength)
+                width += source[j] <= 255 ? 1 : 2;
+                if (width >= subLength)
                 {
-                    int m = j;
+                    int end = j;
                     if (IsChar(source[j]) && j < source.Length - 1 && IsChar(source[j + 1]))
                     {
-                        while (IsChar(source[m]))
+                        while (IsChar(source[end]))
                         {
-                            m--;
-                            if (m <= i)
+                            end--;
+                            if (end <= start)
                                 break;
                         }
                     }
                     else if (IsNumberChar(source[j]) && j < source.Length - 1 && IsNumberChar(source[j + 1]))
                     {
-                        while (IsNumberChar(source[m]))
+                        while (IsNumberChar(source[end]))
                         {
-                            m--;
-                            if (m <= i)
+                            end--;
+                            if (end <= start)
                                 break;
                         }
                     }
-                    else if (source[j] > 255 && (source.Substring(i, j - i + 1).Length() > subLength))
+                    else if (source[j] > 255 && (source.Substring(start, j - start + 1).Length() > subLength))
                     {
-                        m--;
+                        end--;
                     }
 
                     // If backing up reached the piece start, the run is longer than a piece, so
                     // cut at j anyway.
-                    m = m <= i ? j : m;
-                    result.Add(source.Substring(i, m - i + 1));
+                    end = end <= start ? j : end;
+                    result.Add(source.Substring(start, end - start + 1));
 
-                    i = m + 1;
+                    start = end + 1;
                     // Width carried into the next piece, counting characters from the new start
                     // through j.
-                    k = source.Substring(i, j - i + 1).Length();
+                    width = source.Substring(start, j - start + 1).Length();
                 }
             }
 
 
-            if (i < source.Length)
+            if (start < source.Length)
             {
-                result.Add(source.Substring(i));
+                result.Add(source.Substring(start));
             }
 
             return result;

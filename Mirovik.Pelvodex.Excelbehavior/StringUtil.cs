@@ -47,56 +47,56 @@ namespace Mirovik.Pelvodex.Excelbehavior
             // of digits and dots, is not split across pieces.
             var lst = new List<string>();
 
-            int sub = 0, len = 0;
+            int start = 0, width = 0;
             for (var i = 0; i < source.Length; i++)
             {
-                len += source[i] <= 255 ? 1 : 2;
-                if (len >= subLength)
+                width += source[i] <= 255 ? 1 : 2;
+                if (width >= subLength)
                 {
-                    int index = i;
+                    int end = i;
                     if (IsChar(source[i]) && i < source.Length - 1 &&
                         IsChar(source[i + 1]))
                     {
                         // Walks back to just before the run. If this reaches the start of the
                         // current piece, the next step falls back to cutting at i.
-                        while (IsChar(source[index]))
+                        while (IsChar(source[end]))
                         {
-                            index--;
-                            if (index <= sub) break;
+                            end--;
+                            if (end <= start) break;
                         }
                     }
                     else if (IsNumberChar(source[i]) &&
                              i < source.Length - 1 &&
                              IsNumberChar(source[i + 1]))
                     {
-                        while (IsNumberChar(source[index]))
+                        while (IsNumberChar(source[end]))
                         {
-                            index--;
-                            if (index <= sub) break;
+                            end--;
+                            if (end <= start) break;
                         }
                     }
                     else if (source[i] > 255 &&
-                             Length(source.Substring(sub, i - sub + 1)) >
+                             Length(source.Substring(start, i - start + 1)) >
                              subLength)
                     {
                         //汉字,且长度超过设定值
-                        index -= 1;
+                        end -= 1;
                     }
 
                     // With no earlier break point the cut is made at i, so every piece holds at
                     // least one char and the loop always advances.
-                    index = index <= sub ? i : index;
-                    lst.Add(source.Substring(sub, index - sub + 1));
-                    sub = index + 1;
+                    end = end <= start ? i : end;
+                    lst.Add(source.Substring(start, end - start + 1));
+                    start = end + 1;
                     // The width restarts from the chars carried past the cut. For example, a cut
                     // at 3 with i at 5 leaves the width of chars 4..5.
-                    len = Length(source.Substring(sub, i - sub + 1));
+                    width = Length(source.Substring(start, i - start + 1));
                 }
             }
 
             // Trailing text shorter than subLength becomes the last piece. An empty source gives
             // an empty list.
-            if (sub < source.Length) lst.Add(source.Substring(sub));
+            if (start < source.Length) lst.Add(source.Substring(start));
             return lst;
         }
 
